@@ -379,11 +379,12 @@ public class Connection : MonoBehaviour,RealTimeMultiplayerListener {
             // the list, becomes the sender that fetches the words and shares them.
             Storage.BenVericiMiyim = (GetPlayers()[0] == GetSelf());
 
-            // LoadScene completes on the next frame. The Hangman found here is therefore the one
-            // from the scene still open, and the call only resets the static game state without
-            // leaving the room.
+            // LoadScene completes on the next frame. A Hangman found here is therefore the one
+            // from the scene still open (there is none in "menu"), and the call only resets the
+            // static game state without leaving the room.
             SceneManager.LoadScene("multi");
-            FindObjectOfType<Hangman>().StatisticInstance(true);
+            if (FindObjectOfType<Hangman>())
+                FindObjectOfType<Hangman>().StatisticInstance(true);
         }
         else
         {

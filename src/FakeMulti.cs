@@ -143,7 +143,7 @@ public class FakeMulti : MonoBehaviour
             fakeMadeMove = false;
             // turnCount has already been raised, so this is false once the fifth turn has been
             // played.
-            if (turnCount < 5)
+            if (turnCount <= 5)
             {
                 multiMenu.ActiveTheme.MultiPartialResultScreen.SetActive(true);
                 multiHangman.TurnOverResultScreen(currentMoveStars);

@@ -465,17 +465,15 @@ public class Hangman : MonoBehaviour
                     Word[i].GetComponentInChildren<Text>().text = output[i].ToString();
                 }
                 AudioSource s = gameObject.AddComponent<AudioSource>();
-                // The sound fields look swapped: failing plays winsound and success plays
-                // lostsound. They are kept as assigned.
-                s.PlayOneShot(winsound);
-                Destroy(s, winsound.length);
+                s.PlayOneShot(lostsound);
+                Destroy(s, lostsound.length);
                 FinishScreen.SetActive(true);
             }
             else
             {
                 AudioSource s = gameObject.AddComponent<AudioSource>();
-                s.PlayOneShot(winsound);
-                Destroy(s, winsound.length);
+                s.PlayOneShot(lostsound);
+                Destroy(s, lostsound.length);
                 lg = FindObjectOfType<LanguageManager>();
                 PrintScreen(lg.GetTextValue("ANSWER WRONG!"),false,lg.GetTextValue("NEXT"),()=> {
                     SceneManager.LoadScene(SceneManager.GetActiveScene().name);
@@ -520,8 +518,8 @@ public class Hangman : MonoBehaviour
         }
         lg = FindObjectOfType<LanguageManager>();
         AudioSource s = gameObject.AddComponent<AudioSource>();
-        s.PlayOneShot(lostsound);
-        Destroy(s, lostsound.length);
+        s.PlayOneShot(winsound);
+        Destroy(s, winsound.length);
         if (!RakipliOyun)
         {
             FinishMessage.text = lg.GetTextValue("YOU WON!");

@@ -381,7 +381,7 @@ public class TurnMan : PunBehaviour, IPunTurnManagerCallbacks
     /// </summary>
     public void InitiateFakeGame()
     {
-        if (multiMenuController.connectMan._GameType == ConnectMan.GameType.QuickPlay)
+        if (multiMenuController.connectMan._GameType == ConnectMan.GameType.QuickMatch)
         {
             PlayerPrefs.SetString("nick", multiMenuController.SayMyName(multiMenuController.connectMan._GameType));
             PlayerPrefs.Save();
