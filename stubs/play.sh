@@ -3,8 +3,8 @@
 # main_menu) with http_proxy pointing at it, and stops the server when the host ends.
 set -e
 cd "$(dirname "$0")/.."
-dotnet build example/Host.csproj -nologo -v q >&2
-dotnet build stubs/WordServer/WordServer.csproj -nologo -v q >&2
+dotnet build example/Host.csproj -nologo -v q </dev/null >&2
+dotnet build stubs/WordServer/WordServer.csproj -nologo -v q </dev/null >&2
 port=${WORDSERVER_PORT:-5080}
 dotnet stubs/WordServer/bin/Debug/net10.0/WordServer.dll "http://127.0.0.1:$port" >/dev/null &
 server=$!
