@@ -172,7 +172,10 @@ public static class Scenes
             else if (f.FieldType == typeof(Button)) value = Add<Button>(Obj(f.Name, parentOf(f.Name)));
             else if (f.FieldType == typeof(Transform)) value = Obj(f.Name, parentOf(f.Name)).transform;
             else if (f.FieldType == typeof(Image[]))
-                value = Enumerable.Range(1, 3).Select(i => Add<Image>(Obj("Star" + i, Obj(f.Name, parentOf(f.Name)).transform))).ToArray();
+            {
+                var stars = Obj(f.Name, parentOf(f.Name)).transform;
+                value = Enumerable.Range(1, 3).Select(i => Add<Image>(Obj("Star" + i, stars))).ToArray();
+            }
             else if (f.Name == "Keyboard") value = Keys(Obj(f.Name, parentOf(f.Name)).transform, English);
             else if (f.Name == "HangmanParts") value = Parts(Obj(f.Name, parentOf(f.Name)).transform);
             if (value != null) f.SetValue(theme, value);
