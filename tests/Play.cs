@@ -31,8 +31,9 @@ public abstract class Play : IDisposable
         Environment.SetEnvironmentVariable("HANGMAN_PREFS", prefs);
         Environment.SetEnvironmentVariable("GPG_PLAYER", null);
         Environment.SetEnvironmentVariable("LANG", "en_US.UTF-8");
-        PhotonNetwork.Disconnect();
+        PhotonNetwork.Reset();
         Engine.Reset();
+        ReklamScript.BannerGizle();
         Engine.Out = output;
     }
 

@@ -162,6 +162,14 @@ public static class PhotonNetwork
 
     public static bool LeaveRoom() { Leave(true); return true; }
 
+    /// <summary>Forgets every room, for a fresh start.</summary>
+    public static void Reset()
+    {
+        rooms.Clear();
+        room = null;
+        connected = false;
+    }
+
     public static void Disconnect()
     {
         Leave(true);
@@ -205,6 +213,7 @@ public static class PhotonNetwork
             var other = Find(nick);
             if (other == null) return false;
             room.players.Remove(other);
+            if (room.PlayerCount == 0) rooms.Remove(room);
             Engine.Log("[photon] " + nick + " left room " + room.Name);
             Callback(b => b.OnPhotonPlayerDisconnected(other));
             return true;
