@@ -14,11 +14,7 @@ namespace Photon
         public virtual void OnJoinedLobby() { }
         public virtual void OnPhotonRandomJoinFailed(object[] codeAndMsg) { }
         public virtual void OnPhotonJoinRoomFailed(object[] codeAndMsg) { }
-        public virtual void OnPhotonCreateRoomFailed(object[] codeAndMsg) { }
-        public virtual void OnCreatedRoom() { }
         public virtual void OnJoinedRoom() { }
-        public virtual void OnLeftRoom() { }
-        public virtual void OnDisconnectedFromPhoton() { }
         public virtual void OnPhotonPlayerConnected(PhotonPlayer newPlayer) { }
         public virtual void OnPhotonPlayerDisconnected(PhotonPlayer otherPlayer) { }
     }
@@ -96,7 +92,7 @@ public static class PhotonNetwork
 
     public static bool ConnectUsingSettings(string gameVersion)
     {
-        Leave(false);
+        Leave();
         connected = true;
         Engine.Log("[photon] connecting as " + playerName);
         Callback(b => { if (autoJoinLobby) b.OnJoinedLobby(); else b.OnConnectedToMaster(); });
@@ -133,12 +129,10 @@ public static class PhotonNetwork
     {
         if (roomName != null && rooms.Any(x => x.Name == roomName))
         {
-            Callback(b => b.OnPhotonCreateRoomFailed(new object[] { 32766, "A game with the specified id already exist." }));
+            Engine.Log("[photon] a room named " + roomName + " exists already");
             return false;
         }
-        var created = NewRoom(roomName, roomOptions == null ? 0 : roomOptions.MaxPlayers);
-        Callback(b => b.OnCreatedRoom());
-        Enter(created);
+        Enter(NewRoom(roomName, roomOptions == null ? 0 : roomOptions.MaxPlayers));
         return true;
     }
 
@@ -149,7 +143,7 @@ public static class PhotonNetwork
         return created;
     }
 
-    static void Leave(bool announce)
+    static void Leave()
     {
         if (room == null) return;
         var left = room;
@@ -157,10 +151,9 @@ public static class PhotonNetwork
         if (left.PlayerCount == 0) rooms.Remove(left);
         room = null;
         Engine.Log("[photon] left room " + left.Name);
-        if (announce) Callback(b => b.OnLeftRoom());
     }
 
-    public static bool LeaveRoom() { Leave(true); return true; }
+    public static bool LeaveRoom() { Leave(); return true; }
 
     /// <summary>Forgets every room, for a fresh start.</summary>
     public static void Reset()
@@ -172,9 +165,8 @@ public static class PhotonNetwork
 
     public static void Disconnect()
     {
-        Leave(true);
+        Leave();
         connected = false;
-        Callback(b => b.OnDisconnectedFromPhoton());
     }
 
     public static bool CloseConnection(PhotonPlayer kickPlayer)
@@ -188,7 +180,7 @@ public static class PhotonNetwork
     /// <summary>The host's part: the other player, who uses the same rooms.</summary>
     public static class Remote
     {
-        /// <summary>Starts turns and sends moves in the room that this player shares with the local one.</summary>
+        /// <summary>The other player of that nick in the local player's room.</summary>
         static PhotonPlayer Find(string nick) { return room == null ? null : room.players.FirstOrDefault(x => !x.IsLocal && x.NickName == nick); }
 
         public static void OpenRoom(string roomName, string nick)
