@@ -236,7 +236,7 @@ namespace UnityEngine
             coroutines.RemoveAll(x => x.finished);
             foreach (var inv in invokes.ToList())
             {
-                if (!Alive(inv.owner)) { invokes.Remove(inv); continue; }
+                if (!Object.Alive(inv.owner)) { invokes.Remove(inv); continue; }
                 if (inv.at > Time.time) continue;
                 if (inv.repeat > 0) inv.at += inv.repeat; else invokes.Remove(inv);
                 Send(inv.owner, inv.method);
@@ -253,8 +253,7 @@ namespace UnityEngine
             }
         }
 
-        internal static bool Alive(Object o) { return Object.Alive(o); }
-        static bool Runs(MonoBehaviour b) { return Alive(b) && b.enabled && b.gameObject.activeInHierarchy; }
+        static bool Runs(MonoBehaviour b) { return Object.Alive(b) && b.enabled && b.gameObject.activeInHierarchy; }
         static GameObject Root(GameObject go) { return go.transform.parent == null ? go : Root(go.transform.parent.gameObject); }
 
         static List<MonoBehaviour> Behaviours() { return objects.SelectMany(x => x.components.OfType<MonoBehaviour>()).ToList(); }
@@ -272,7 +271,7 @@ namespace UnityEngine
 
         static void Awake(MonoBehaviour b)
         {
-            if (b.awoken || !Alive(b) || !b.gameObject.activeInHierarchy) return;
+            if (b.awoken || !Object.Alive(b) || !b.gameObject.activeInHierarchy) return;
             b.awoken = true;
             Send(b, "Awake");
         }
@@ -306,7 +305,7 @@ namespace UnityEngine
         {
             while (!co.finished)
             {
-                if (!Alive(co.owner)) { co.finished = true; return; }
+                if (!Object.Alive(co.owner)) { co.finished = true; return; }
                 if (co.waitUntil != null)
                 {
                     if (!co.waitUntil()) return;
@@ -339,12 +338,12 @@ namespace UnityEngine
 
         internal static void Destroy(Object obj, float t)
         {
-            if (Alive(obj)) destroys.Add(new KeyValuePair<Object, float>(obj, Time.time + t));
+            if (Object.Alive(obj)) destroys.Add(new KeyValuePair<Object, float>(obj, Time.time + t));
         }
 
         static void Kill(Object obj)
         {
-            if (!Alive(obj)) return;
+            if (!Object.Alive(obj)) return;
             var go = obj as GameObject;
             if (go == null)
             {
