@@ -33,8 +33,8 @@ public class FakeMulti : MonoBehaviour
     /// </summary>
     private float countTurnTime = 60;
     /// <summary>
-    /// Keeps Update from calling Screwed every frame once the timer has expired; StartNextTurn
-    /// clears it again.
+    /// Keeps Update from calling Screwed every frame once the timer has expired, and at all once
+    /// the final screen is up; StartNextTurn clears it again.
     /// </summary>
     private bool startNewTurn = false;
 
@@ -154,8 +154,9 @@ public class FakeMulti : MonoBehaviour
             }
             else
             {
+                startNewTurn = true;
                 multiMenu.ActiveTheme.ResultScreen.SetActive(true);
-                multiHangman.ShowFinalResults(PlayerPrefs.HasKey("nick") ? PlayerPrefs.GetString("nick") : "Me", fakePlayer.GetPlayersNick());
+                multiHangman.ShowFinalResults(PlayerPrefs.HasKey("nick") && !string.IsNullOrEmpty(PlayerPrefs.GetString("nick")) ? PlayerPrefs.GetString("nick") : "Me", fakePlayer.GetPlayersNick());
             }
         }
     }
@@ -176,6 +177,7 @@ public class FakeMulti : MonoBehaviour
     /// </summary>
     internal void Screwed()
     {
+        CancelInvoke("ApplyScheduledMovement");
         if (turnCount < 5)
         {
             multiMenu.ActiveTheme.MultiPartialResultScreen.SetActive(true);
@@ -191,8 +193,9 @@ public class FakeMulti : MonoBehaviour
         }
         else
         {
+            startNewTurn = true;
             multiMenu.ActiveTheme.ResultScreen.SetActive(true);
-            multiHangman.ShowFinalResults(PlayerPrefs.HasKey("nick") ? PlayerPrefs.GetString("nick") : "Me", fakePlayer.GetPlayersNick());
+            multiHangman.ShowFinalResults(PlayerPrefs.HasKey("nick") && !string.IsNullOrEmpty(PlayerPrefs.GetString("nick")) ? PlayerPrefs.GetString("nick") : "Me", fakePlayer.GetPlayersNick());
         }
     }
 

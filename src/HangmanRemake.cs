@@ -120,6 +120,7 @@ public class HangmanRemake : MonoBehaviour {
         timePassed = 0;
         countTime = true;
         hangCount = 0;
+        usedHintCount = 0;
     }
 
 

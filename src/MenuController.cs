@@ -116,7 +116,7 @@ public class MenuController : MonoBehaviour {
     #region Themes
     public void ThemeSelectorScreen(bool open)
     {
-        pageManager.SetPage(Page.ThemeScreen);
+        pageManager.SetPage(open ? Page.ThemeScreen : Page.MainScreen);
         ThemeSelectionScreen.SetActive(open);
         // With only "0" stored no paid theme is owned, so every price tag stays visible.
         if (PlayerDat.ThemeList.Contains('|'))

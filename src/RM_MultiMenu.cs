@@ -99,6 +99,8 @@ public class RM_MultiMenu : MonoBehaviour
         ActiveTheme.MainMenu.SetActive(true);
         ActiveTheme.QuickMatchPanel.SetActive(false);
         ActiveTheme.FriendsPlayPanel.SetActive(false);
+        ActiveTheme.ConnectingPanel.SetActive(false);
+        ActiveTheme.SinglePlay.SetActive(false);
     }
 
     public void ResetToMainMenu()

@@ -195,6 +195,7 @@ public class TurnMan : PunBehaviour, IPunTurnManagerCallbacks
                     multiHangman.WordList = Words;
                     multiMenuController.ActiveTheme.PlayerOneName.text = photonPlayer.NickName;
                     multiMenuController.ActiveTheme.PlayerTwoName.text = PhotonNetwork.playerName;
+                    oppName = photonPlayer.NickName;
                 }
             }
             else
@@ -357,8 +358,9 @@ public class TurnMan : PunBehaviour, IPunTurnManagerCallbacks
 
     public override void OnPhotonPlayerDisconnected(PhotonPlayer otherPlayer)
     {
-        // After the final result a disconnect is expected, so nothing is reset.
-        if (gameFinished) return;
+        // After the final result a disconnect is expected, and before the first turn (a kicked
+        // player) there is no match yet, so nothing is reset.
+        if (gameFinished || turnManager.Turn == 0) return;
         Debug.Log("OPPONENT DISCONNECTED,STOPPING GAME...");
         // The word list and index are reset so that the next match starts again at the first word.
         multiHangman.WordList.Clear();

@@ -83,6 +83,13 @@ public class MatchTests : Play
         Run("photon turn", "wait 0.1");
         Assert.Equal("PENGUIN", Game.Word);
         Assert.Equal("carl", Text("PlayerOneName"));
+        for (int turn = 2; turn <= 6; turn++)
+        {
+            if (turn > 2) Run("photon turn", "wait 0.1");
+            MissWord();
+            Run("photon move carl 3");
+        }
+        Assert.Equal("carl", Text("WinnerName"));
 
         Engine.Reset();
         PhotonNetwork.Reset();
@@ -90,7 +97,9 @@ public class MatchTests : Play
         Assert.Equal("ann", PhotonNetwork.room.Name);
         Run("photon join eve");
         Assert.Contains("NOT APPROPERIATE PLAYER DETECTED", Out());
-        Assert.Equal(0, PhotonNetwork.room == null ? 0 : PhotonNetwork.room.PlayerCount - 1);
+        Assert.True(Shown("ConnectingPanel") && PhotonNetwork.room.Name == "ann" && PhotonNetwork.room.PlayerCount == 1);
+        Run("photon join dave", "wait 0.5");
+        Assert.Contains("[photon] turn 1 begins", Out());
     }
 
     [Fact]
@@ -100,19 +109,20 @@ public class MatchTests : Play
         Run("photon join bob", "wait 0.5", "photon move bob OK", "wait 5.1");
         Run("photon leave bob");
         Assert.Contains("[dialog] Player Quit", Out());
-        Assert.True(Shown("MainMenu") && !PhotonNetwork.inRoom);
-        Run("answer OK", "wait 5.1");
+        Assert.True(Shown("MainMenu") && !Shown("SinglePlay") && !PhotonNetwork.inRoom);
+        Run("answer OK", "wait 5.1", "wait 0.2");
         Assert.Equal("fakeMulti", Engine.ActiveScene);
+        Assert.Equal("ann", Text("PlayerOneName"));
     }
 
     [Fact]
     public void NoOpponentForFiveSecondsStartsAFiveWordMatchAgainstTheSimulatedOne()
     {
-        Connect("QuickMatchSelect", "type MyName Ann");
+        Connect("QuickMatchSelect");
         Run("wait 5");
         Assert.Equal("fakeMulti", Engine.ActiveScene);
         Run("wait 0.2");
-        Assert.Equal("ann", Text("PlayerOneName"));
+        Assert.Equal("Me", Text("PlayerOneName"));
         Assert.Contains(Text("PlayerTwoName"), Scenes.LoadNicks().NickList);
         var words = new List<string>();
         for (int turn = 1; turn <= 5; turn++)
@@ -124,7 +134,12 @@ public class MatchTests : Play
         Assert.Equal(5, words.Distinct().Count());
         Assert.Equal(12, Game.TotalStars);
         Assert.True(Shown("ResultScreen"));
-        Assert.True(Shown("OverallWinScreen") || Shown("OverallLoseScreen") || Shown("OverallTieScreen"));
+        Assert.True(Shown("OverallWinScreen") || Shown("OverallTieScreen"));
+        if (Shown("OverallWinScreen")) Assert.Equal("Me", Text("YourName"));
+        var hints = PlayerDat.HintCount;
+        Run("wait 61");
+        Assert.Equal(hints, PlayerDat.HintCount);
+        Assert.Equal(new[] { 1, 0, 1, 1, 1 }, Out().Split("TURN:").Skip(1).Select(x => x.Split("OPPONENT STARS:").Length - 1));
     }
 
     [Fact]

@@ -63,6 +63,9 @@ public class RemakeTests : Play
         Run("click GiveThisManAHint", "answer YES");
         Assert.Equal(30, PlayerDat.HintCount);
         Assert.Equal("HINT(30)", Text("HintButtonText"));
+        Run("key escape", "click Play", "click StartSingleGame", "wait 0.2");
+        PressWord();
+        Assert.Contains("SCORE:1", Out());
     }
 
     [Fact]
@@ -113,7 +116,7 @@ public class RemakeTests : Play
     public void BannerOnlyOnMenusEscapeLeavesTheGameAndAsksBeforeQuitting()
     {
         host.Start("main_menu");
-        Run("wait 2.1");
+        Run("click ThemeSelectorScreenTrue", "click ThemeSelectorScreenFalse", "wait 2.1");
         Assert.Contains("[ad] banner shown", Out());
         Run("click Play", "click StartSingleGame", "wait 1.1");
         Assert.Contains("[ad] banner hidden", Out());

@@ -153,6 +153,7 @@ namespace UnityEngine
         }
 
         public void Invoke(string methodName, float time) { InvokeRepeating(methodName, time, 0f); }
+        public void CancelInvoke(string methodName) { Engine.invokes.RemoveAll(x => x.owner == this && x.method == methodName); }
         public void InvokeRepeating(string methodName, float time, float repeatRate)
         {
             Engine.invokes.Add(new Engine.Invocation { owner = this, method = methodName, at = Time.time + time, repeat = repeatRate });
