@@ -35,7 +35,11 @@ public class Connection : MonoBehaviour,RealTimeMultiplayerListener {
     void Awake()
     {
         // The object must survive the load of the "multi" scene, because room callbacks keep
-        // coming to this listener after the scene changes.
+        // coming to this listener after the scene changes. When the menu loads again, its own
+        // Connection, wired to its panels, replaces the one kept from before.
+        if (_instance != null && _instance != this)
+            Destroy(_instance.gameObject);
+        _instance = this;
         DontDestroyOnLoad(gameObject);
         InitGPGServices();
         
@@ -331,9 +335,9 @@ public class Connection : MonoBehaviour,RealTimeMultiplayerListener {
 
     public void OnParticipantLeft(Participant participant)
     {
-        // GetOpponent reads the connected participants, so this call relies on the opponent still
-        // being in that list when the event fires.
-        PrintScreen(GetOpponent().DisplayName +" "+ lg.GetTextValue("left the game"),true);
+        // The leaving participant is named by the callback itself, since it may already be gone
+        // from the connected participants that GetOpponent reads.
+        PrintScreen(participant.DisplayName +" "+ lg.GetTextValue("left the game"),true);
         // The one-second delay lets the message stay on screen before Kapat reloads the menu.
         Invoke("Kapat",1);
     }

@@ -59,7 +59,7 @@ public class FakeMulti : MonoBehaviour
         // Cleared first so a repeated response cannot push the list past the five entries checked
         // below.
         multiHangman.WordList.Clear(); 
-        for (int i = 0; i < parsed["word"].Count; i++)
+        for (int i = 0; parsed != null && i < parsed["word"].Count; i++)
         {
             multiHangman.WordList.Add(new CustomDictionary((string)parsed["word"][i]["cat"], (string)parsed["word"][i]["word"]));
         }

@@ -104,8 +104,9 @@ public class Hangman : MonoBehaviour
             
 
             // A reload after the first word: the ids are rebuilt from the list and passed on, so
-            // the next word is fetched from the current position.
-            if (listeIndex>0)
+            // the next word is fetched from the current position. After the last word there is
+            // none left to fetch, and the scene waits for the opponent's score.
+            if (listeIndex>0 && listeIndex < kelimeDB.Count)
             {
                 List<float> ulist = new List<float>();
 
@@ -267,6 +268,7 @@ public class Hangman : MonoBehaviour
         else
         {
             Debug.Log(url.error);
+            PrintScreen(FindObjectOfType<LanguageManager>().GetTextValue("wordfetchfailed"), false);
         }
 
 

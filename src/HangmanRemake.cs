@@ -206,10 +206,11 @@ public class HangmanRemake : MonoBehaviour {
 
         if (hintKeyboardIndex != -1)
         {
-            // This reveals every occurrence of the letter and may end the round with Success.
+            // This reveals every occurrence of the letter and may end the round with Success,
+            // so the hint is counted first.
+            usedHintCount++;
             PressLetter(hintKeyboardIndex);
             hintCount--;
-            usedHintCount++;
             menuController.ActiveTheme.HintButtonText.text = "HINT(" + hintCount + ")";
             PlayerDat.HintCount = hintCount;
         }

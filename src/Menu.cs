@@ -43,6 +43,7 @@ public class Menu : MonoBehaviour {
             uyari.SetActive(true);
             InvokeRepeating("samaritan", 0.5f, 1.0f);
         }
+        www.Dispose();
     }
 
    

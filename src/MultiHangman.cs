@@ -47,7 +47,7 @@ public class MultiHangman : MonoBehaviour
         TotalStars = 0;
 
         hangCount = 0;
-        hintCount = 0;
+        hintCount = PlayerDat.HintCount;
         usedHintCount = 0;
     }
 
@@ -246,11 +246,11 @@ public class MultiHangman : MonoBehaviour
         if (keyboardIndex != -1)
         {
 
-            PressLetter(keyboardIndex);
-            // The hint is recorded after PressLetter, so a hint that completes the word is not
+            // The hint is recorded before PressLetter, so a hint that completes the word is
             // counted in that word's star score.
-            hintCount--;
             usedHintCount++;
+            PressLetter(keyboardIndex);
+            hintCount--;
             menuController.ActiveTheme.HintButtonText.text = string.Format("{0}({1})",Strings.HINT, hintCount);
             PlayerDat.HintCount = hintCount;
         }

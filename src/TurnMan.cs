@@ -362,6 +362,7 @@ public class TurnMan : PunBehaviour, IPunTurnManagerCallbacks
         // player) there is no match yet, so nothing is reset.
         if (gameFinished || turnManager.Turn == 0) return;
         Debug.Log("OPPONENT DISCONNECTED,STOPPING GAME...");
+        CancelInvoke("BeginATurn");
         // The word list and index are reset so that the next match starts again at the first word.
         multiHangman.WordList.Clear();
         multiMenuController.OpenMainMenu();

@@ -43,5 +43,6 @@ public static class WebCom
                 data.Clear();
             resultCallback(webRequest.downloadHandler.text);
         }
+        webRequest.Dispose();
     }
 }

@@ -116,6 +116,7 @@ public class FirstGenerationTests : Play
         Assert.Equal("YOU WON!", Text("PrintScrnText"));
         Run("click PrintScrnButton", "wait 0.1");
         Assert.Equal("menu", Engine.ActiveScene);
+        Assert.Single(Engine.Roots, x => x.GetComponent<Connection>() != null);
     }
 
     [Fact]
@@ -129,6 +130,9 @@ public class FirstGenerationTests : Play
         Run("click PrintScrnButton", "wait 1");
         Assert.Equal("CANADA", Game.keyword);
         PressWord();
+        Out();
+        Run("click PrintScrnButton", "wait 1");
+        Assert.DoesNotContain("EXCEPTION", Out());
         Run("gpg send 5342");
         Assert.Equal("YOU LOST!", Text("PrintScrnText"));
     }

@@ -110,7 +110,9 @@ public class MatchTests : Play
         Run("photon leave bob");
         Assert.Contains("[dialog] Player Quit", Out());
         Assert.True(Shown("MainMenu") && !Shown("SinglePlay") && !PhotonNetwork.inRoom);
-        Run("answer OK", "wait 5.1", "wait 0.2");
+        Run("answer OK", "click QuickMatchSelect", "click UserConnect", "wait 0.2", "photon join carl", "wait 0.5", "photon move carl OK", "wait 5.1");
+        Assert.Equal("HINT(10)", Text("HintButtonText"));
+        Run("photon leave carl", "answer OK", "wait 5.1", "wait 0.2");
         Assert.Equal("fakeMulti", Engine.ActiveScene);
         Assert.Equal("ann", Text("PlayerOneName"));
     }

@@ -75,6 +75,9 @@ namespace UnityEngine
         {
             Web.Send(url, form, (body, err) => { bytes = err == null ? body : new byte[0]; error = err; done = true; });
         }
+
+        /// <summary>Lets go of the answer.</summary>
+        public void Dispose() { bytes = null; }
     }
 }
 
@@ -109,5 +112,8 @@ namespace UnityEngine.Networking
             });
             return operation;
         }
+
+        /// <summary>Lets go of the answer.</summary>
+        public void Dispose() { downloadHandler = null; }
     }
 }
