@@ -433,6 +433,9 @@ public class Hangman : MonoBehaviour
 
     public void BackToMenu()
     {
+        // As with Escape, a two-player game is left and its state cleared before the menu loads.
+        if (SceneManager.GetActiveScene().name=="multi")
+            StatisticInstance();
         SceneManager.LoadScene("menu");
     }
     void HangmanOneMore()

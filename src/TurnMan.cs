@@ -373,6 +373,8 @@ public class TurnMan : PunBehaviour, IPunTurnManagerCallbacks
         multiHangman.Word = string.Empty;
         multiHangman.Category = string.Empty;
         multiHangman.ResetScene();
+        // The opponent's running star total goes back to zero as well.
+        multiMenuController.SetOpponentStars(-multiMenuController.GetOpponentStars());
         MobileNativePopups.OpenAlertDialog("Player Quit", "Your opponent quit from game, finding another match now...", "OK");
     }
 

@@ -97,7 +97,10 @@ public class FirstGenerationTests : Play
     [Fact]
     public void TwoPlayerSenderSharesTheIdsPlaysEachWordAndComparesScores()
     {
-        EnterRoom("zed", "click KelimeSayiDegistirFalse");
+        EnterRoom("yan");
+        Run("click BackToMenu", "wait 0.1");
+        Out();
+        Run("click KelimeSayiDegistirFalse", "click Login", "click QuickPlay", "gpg opponent zed", "wait 1");
         var output = Out();
         Assert.DoesNotContain("EXCEPTION", output);
         var sent = Convert.FromHexString(output.Split('\n').First(x => x.StartsWith("[play games] sent 49")).Substring(18).Trim());

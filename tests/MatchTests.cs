@@ -107,11 +107,13 @@ public class MatchTests : Play
     {
         Connect("QuickMatchSelect", "type MyName Ann");
         Run("photon join bob", "wait 0.5", "photon move bob OK", "wait 5.1");
-        Run("photon leave bob");
+        Run("photon move bob 3", "photon leave bob");
         Assert.Contains("[dialog] Player Quit", Out());
         Assert.True(Shown("MainMenu") && !Shown("SinglePlay") && !PhotonNetwork.inRoom);
         Run("answer OK", "click QuickMatchSelect", "click UserConnect", "wait 0.2", "photon join carl", "wait 0.5", "photon move carl OK", "wait 5.1");
         Assert.Equal("HINT(10)", Text("HintButtonText"));
+        Run("photon move carl 1");
+        Assert.Equal("1", Text("PlayerTwoScore"));
         Run("photon leave carl", "answer OK", "wait 5.1", "wait 0.2");
         Assert.Equal("fakeMulti", Engine.ActiveScene);
         Assert.Equal("ann", Text("PlayerOneName"));
